@@ -48,7 +48,7 @@ namespace EvoIp.CrestronHome
 
         private void Route(string inputId, string outputId, EvoSwitchMode mode)
         {
-            // outputId is a receiver: send the command and move the feedback the moment we send.
+            // outputId is a receiver: move the feedback and send the command.
             // An extender's ApiIdentifier is its EVO-IP device id.
             var output = GetExtenderById(outputId);
             int rx;
@@ -86,15 +86,6 @@ namespace EvoIp.CrestronHome
                 return;
             }
 
-            // Route is only called with All here, so the command is named RouteVideo.
-            SendCommand(new CommandSet(mode == EvoSwitchMode.Audio ? "RouteAudio" : "RouteVideo",
-                command,
-                CommonCommandGroupType.Switching,
-                null,
-                false,
-                CommandPriority.Priority3,
-                StandardCommandsEnum.Unknown));
-
             lock (_pendingLock)
             {
                 // Only the first unconfirmed switch records the prior source. After two quick
@@ -103,9 +94,18 @@ namespace EvoIp.CrestronHome
                     _beforePending[output.Id] = output.VideoSourceExtenderId;
             }
 
-            // Feedback moves as soon as the command is sent. A Failure reply for this receiver
-            // undoes it through Revert.
+            // Feedback moves just before the command is sent, so that the reply finds it. A Failure
+            // reply for this receiver undoes it through Revert.
             SetRouteFeedback(output, input, mode);
+
+            // Route is only called with All here, so the command is named RouteVideo.
+            SendCommand(new CommandSet(mode == EvoSwitchMode.Audio ? "RouteAudio" : "RouteVideo",
+                command,
+                CommonCommandGroupType.Switching,
+                null,
+                false,
+                CommandPriority.Priority3,
+                StandardCommandsEnum.Unknown));
         }
 
         // ---------- Validation ----------

@@ -1,5 +1,10 @@
+using System;
+using System.Collections.Generic;
 using System.Threading;
 using Crestron.RAD.Common.Interfaces;
+using Crestron.RAD.Common.Transports;
+using Crestron.RAD.DeviceTypes.AudioVideoSwitcher;
+using Crestron.RAD.DeviceTypes.AudioVideoSwitcher.Extender;
 using Xunit;
 
 namespace EvoIp.CrestronHome.Tests
@@ -53,6 +58,39 @@ namespace EvoIp.CrestronHome.Tests
                 host.Reply("[Failure] Set receiver 11 from transmitter 2");
                 Assert.Equal("tx1/tx1", host.Source("rx1"));
             }
+        }
+
+        [Fact]
+        public void RepliesHandledBeforeTheSendReturnsSeeTheRecordedSourceAndFeedback()
+        {
+            var controller = new AnsweringTransport();
+            var protocol = new EvoIpProtocol(controller, 1);
+            var rx1 = new AudioVideoExtender { Id = "rx1", ApiIdentifier = "11" };
+            protocol.Initialize(new AudioVideoSwitcherData
+            {
+                RoutableInputs = new List<AudioVideoExtender>
+                {
+                    new AudioVideoExtender { Id = "tx1", ApiIdentifier = "1" },
+                    new AudioVideoExtender { Id = "tx2", ApiIdentifier = "2" }
+                },
+                RoutableOutputs = new List<AudioVideoExtender> { rx1 }
+            });
+            controller.Answer = "[Success] Set receiver 11 from transmitter 1\r\n";
+            protocol.RouteVideoInput("tx1", "rx1");
+            controller.Answer = "[Failure] Set receiver 11 from transmitter 2\r\n";
+            protocol.RouteVideoInput("tx2", "rx1");
+            Assert.Equal("tx1", rx1.VideoSourceExtenderId);
+        }
+
+        /// <summary>
+        /// A controller that answers each command while it is being sent.
+        /// </summary>
+        private sealed class AnsweringTransport : ISerialTransport
+        {
+            public string Answer;
+            public Action<string> DataHandler { get; set; }
+            public void Start() { }
+            public void Send(string message) { DataHandler(Answer); }
         }
 
         [Fact]
