@@ -151,7 +151,7 @@ namespace EvoIp.CrestronHome
         {
             // ArgumentOutOfRangeException derives from ArgumentException, which Route catches.
             if (id < MinId || id > MaxId)
-                throw new ArgumentOutOfRangeException(name, id, "EVO-IP ids are 1.." + MaxId);
+                throw new ArgumentOutOfRangeException(name, id, "EVO-IP ids are " + MinId + ".." + MaxId);
         }
 
         private static int Port(int port) { Range(port, 1, 2, "port"); return port; }
